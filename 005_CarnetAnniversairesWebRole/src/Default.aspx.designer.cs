@@ -1,0 +1,8 @@
+namespace CarnetAnniversaires_WebRole {
+
+
+    public partial class _Default {
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Threading;
 
 using Microsoft.ServiceHosting.ServiceRuntime;
+using CarnetAnniversaires.Metier;
 
 namespace CarnetAnniversaires_WorkerRole
 {
@@ -10,6 +11,9 @@ namespace CarnetAnniversaires_WorkerRole
         public Alerte()
         {
         }
+
+        public Anniversaire Anniversaire { get; set; }
+        public string Message { get; set; }
     }
 
     public partial class WorkerRole : RoleEntryPoint

@@ -5,7 +5,7 @@ namespace BusinessLogic.Tools
 {
     public static class StringHelper
     {
-        public static string RemoveAccentuation(string text)
+        public static string RemoveAccentuation(this string text)
         {
             // Casing follows the "fr" culture rules.
             CultureInfo culture = new CultureInfo("fr");

@@ -259,9 +259,8 @@ namespace EvvoMex.Solnevel.Business.Table
             var results = (from r in Restos
                            where r.PartitionKey.Equals(Resto.ExtractPartitionKeyFromRestoUniqueId(in_uniqueID))
                                  & r.RowKey.Equals(Resto.ExtractRowKeyFromRestoUniqueId(in_uniqueID))
-                           select r);
+                           select r).AsEnumerable().ToList();
 
-            // Count runs the query once and FirstOrDefault runs it again.
             switch (results.Count())
             {
                 case 0:

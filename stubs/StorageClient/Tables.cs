@@ -9,8 +9,10 @@ using System.Data.Services.Client;
 using System.Data.Services.Common;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace Microsoft.Samples.ServiceHosting.StorageClient
 {
@@ -99,7 +101,19 @@ namespace Microsoft.Samples.ServiceHosting.StorageClient
             IgnoreMissingProperties = true;
             // A key lookup that finds nothing answers an empty result, not an error.
             IgnoreResourceNotFoundException = true;
+            // Read-only properties (such as an id made of the keys) are not stored.
+            WritingEntity += (sender, e) =>
+            {
+                foreach (XElement property in e.Data.Descendants(Metadata + "properties").Elements().ToList())
+                {
+                    PropertyInfo info = e.Entity.GetType().GetProperty(property.Name.LocalName);
+                    if (info != null && info.GetSetMethod() == null)
+                        property.Remove();
+                }
+            };
         }
+
+        private static readonly XNamespace Metadata = "http://schemas.microsoft.com/ado/2007/08/dataservices/metadata";
 
         public RetryPolicy RetryPolicy { get; set; }
     }

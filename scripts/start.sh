@@ -15,6 +15,8 @@ APPS=(
   "solnevel 008_SolnevelBusinessWebRole/src/SolnevelBusiness_WebRole 8083 9083"
   "rssaggregator 011_RSSAggregatorWebRole/src/RSSAggregator_WebRole 8084 9084"
 )
+DB="$ROOT/007_LocalTweetWebRole/src/App_Data/membership.db"
+[ -f "$DB" ] || sqlite3 "$DB" < "$ROOT/007_LocalTweetWebRole/src/App_Data/membership.sql"
 mkdir -p "$RUN/nginx"
 {
   echo "daemon off; pid $RUN/nginx/nginx.pid; error_log $RUN/nginx/error.log;"
@@ -22,7 +24,7 @@ mkdir -p "$RUN/nginx"
   for app in "${APPS[@]}"; do
     set -- $app
     echo "server { listen 127.0.0.1:$3; root $ROOT/$2; location / { fastcgi_pass 127.0.0.1:$4; include /etc/nginx/fastcgi_params;"
-    echo "  fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; fastcgi_param PATH_INFO \"\"; fastcgi_index Default.aspx; } }"
+    echo "  fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; fastcgi_param PATH_INFO \"\"; } }"
   done
   echo "}"
 } > "$RUN/nginx/nginx.conf"

@@ -50,6 +50,7 @@ src='http://pagead2.googlesyndication.com/pagead/show_ads.js'>
             }
             XmlReader xmlreader = XmlReader.Create(next);
             SyndicationFeed feed = SyndicationFeed.Load(xmlreader);
+            xmlreader.Close();
             if (feed.Links.Where(link => link.RelationshipType == "next").Count() > 0)
             {
                 ViewData["Next"] = "<a href='#' id='more' onclick='javascript:NextList(\"" + Url.Encode(feed.Links.Where(link => link.RelationshipType == "next").First().Uri.ToString()) + "\")'>+ de résultats ...</a>";

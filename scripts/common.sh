@@ -39,9 +39,8 @@ wait_port() {
 }
 
 start_storage() {
-  rm -rf "$RUN/azurite"
-  start azurite-blob "$ROOT/node_modules/.bin/azurite-blob" --blobHost 127.0.0.1 --blobPort 10000 --inMemoryPersistence --skipApiVersionCheck --debug "$RUN/blob-debug.log"
-  start azurite-queue "$ROOT/node_modules/.bin/azurite-queue" --queueHost 127.0.0.1 --queuePort 10001 --inMemoryPersistence --skipApiVersionCheck --debug "$RUN/queue-debug.log"
+  start azurite-blob "$ROOT/node_modules/.bin/azurite-blob" --blobHost 127.0.0.1 --blobPort 10000 --inMemoryPersistence --skipApiVersionCheck
+  start azurite-queue "$ROOT/node_modules/.bin/azurite-queue" --queueHost 127.0.0.1 --queuePort 10001 --inMemoryPersistence --skipApiVersionCheck
   start tableserver mono "$ROOT/stubs/TableServer/bin/TableServer.exe" http://127.0.0.1:10002/
   wait_port 10000 && wait_port 10001 && wait_port 10002
 }

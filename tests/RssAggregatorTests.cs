@@ -29,7 +29,8 @@ namespace Tests
 
         private static string[] Titles(string url)
         {
-            return SyndicationFeed.Load(XmlReader.Create(url)).Items.Select(i => i.Title.Text).ToArray();
+            using (XmlReader reader = XmlReader.Create(url))
+                return SyndicationFeed.Load(reader).Items.Select(i => i.Title.Text).ToArray();
         }
 
         private static string[] Drain(QueueDeleteBlob queue)

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Reflection;
 using System.ServiceModel.Syndication;
 using System.Xml;
 using SeldaNex.RSSAggregator_WorkerRole;
@@ -121,6 +123,28 @@ namespace Tests
             WorkerRole.SaveRssInBlob(NewFeed());
 
             Assert.Equal(new[] { "S1 item 3", "S2 item 2", "S1 item 2" }, Titles("http://127.0.0.1:10000/devstoreaccount1/" + category + "/" + title));
+        }
+
+        [Fact]
+        public void TheWorkerDeletesEveryBlobNamedInTheDeleteQueue()
+        {
+            Assert.True(new WorkerRole().Initialize());
+            var queue = new QueueDeleteBlob();
+            Drain(queue);
+            Feed[] feeds = { NewFeed(), NewFeed() };
+            feeds[1].Title = title + "b";
+            foreach (Feed feed in feeds)
+            {
+                WorkerRole.SaveRssInBlob(feed);
+                queue.PutDeleteBlobInWaitList(feed.Category + ":" + feed.Title);
+            }
+
+            typeof(WorkerRole).GetMethod("DeleteBlobs", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            foreach (Feed feed in feeds)
+            {
+                browser.Get("http://127.0.0.1:10000/devstoreaccount1/" + category + "/" + feed.Title);
+                Assert.Equal(HttpStatusCode.NotFound, browser.Status);
+            }
         }
     }
 }

@@ -64,7 +64,6 @@ namespace SeldaNex.RSSAggregator_WorkerRole
                 BlobContainer blobContainer = blobStorage.GetBlobContainer(data[0]);
                 bool deleted = blobContainer.DeleteBlob(data[1]);
                 RoleManager.WriteToLog("Information", "Delete blob " + blob + ":" + deleted);
-                DeleteBlobThread.Abort();
             }
         }
 

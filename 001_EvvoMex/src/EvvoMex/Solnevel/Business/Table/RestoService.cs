@@ -259,7 +259,7 @@ namespace EvvoMex.Solnevel.Business.Table
             var results = (from r in Restos
                            where r.PartitionKey.Equals(Resto.ExtractPartitionKeyFromRestoUniqueId(in_uniqueID))
                                  & r.RowKey.Equals(Resto.ExtractRowKeyFromRestoUniqueId(in_uniqueID))
-                           select r).AsEnumerable().ToList();
+                           select r).ToList();
 
             switch (results.Count())
             {

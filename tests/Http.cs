@@ -80,12 +80,6 @@ namespace Tests
             return Read(client.PostAsync(new Uri(Url, action), new FormUrlEncodedContent(fields)).Result);
         }
 
-        /// <summary>The name of the first form field whose name ends with the given id.</summary>
-        public string Field(string id)
-        {
-            return Regex.Matches(Html, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"").Cast<Match>().Select(m => m.Groups[1].Value).First();
-        }
-
         private string Read(HttpResponseMessage response)
         {
             Status = response.StatusCode;

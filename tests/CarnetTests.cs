@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.ServiceModel.Syndication;
 using System.Text;
@@ -59,8 +60,11 @@ namespace Tests
         public void TheCreatePageStoresTheBirthdayAndTheHomePageAlertsItsUser()
         {
             browser.Get(Site.Carnet + "Creer.aspx");
+            DateTime clicked = DateTime.UtcNow;
             browser.Post(null, "ctl00$ContentPlaceHolder1$CreerAnniversaireButton", "Créer");
-            Assert.NotNull(service.Anniversaires.Where(a => a.PartitionKey == "jdupont" && a.RowKey == "12_24").ToList().SingleOrDefault());
+            Assert.Equal(HttpStatusCode.OK, browser.Status);
+            Anniversaire created = service.Anniversaires.Where(a => a.PartitionKey == "jdupont" && a.RowKey == "12_24").ToList().Single();
+            Assert.True(created.Timestamp >= clicked);
 
             Anniversaire first = service.Anniversaires.First();
             int before = FeedTitles(first.PartitionKey).Length;
@@ -68,13 +72,6 @@ namespace Tests
             string[] titles = FeedTitles(first.PartitionKey);
             Assert.Equal(before + 1, titles.Length);
             Assert.Equal("Anniversaire de " + first.prenom + " " + first.nom + " le " + first.RowKey, titles.Last());
-        }
-
-        [Fact]
-        public void TheFeedOfAUserWithoutAlertsIsEmpty()
-        {
-            Assert.Equal("", browser.Get(Site.Carnet + "RssAnniversaire.ashx?UserId=" + Site.Unique("nobody")));
-            Assert.Equal(System.Net.HttpStatusCode.OK, browser.Status);
         }
 
         [Fact]

@@ -44,6 +44,7 @@ namespace Tests
         public string Html { get; private set; }
         public Uri Url { get; private set; }
         public HttpStatusCode Status { get; private set; }
+        public string ContentType { get; private set; }
 
         public Browser(string userAgent = "Mozilla/5.0 (X11; Linux x86_64) Firefox/120.0")
         {
@@ -83,6 +84,7 @@ namespace Tests
         private string Read(HttpResponseMessage response)
         {
             Status = response.StatusCode;
+            ContentType = response.Content.Headers.ContentType?.ToString();
             Url = response.RequestMessage.RequestUri;
             Html = response.Content.ReadAsStringAsync().Result;
             return Html;

@@ -21,6 +21,11 @@ namespace Tests
         private static readonly string Source1 = Path.Combine(Site.Root, "tests", "data", "source1.xml");
         private static readonly string Source2 = Path.Combine(Site.Root, "tests", "data", "source2.xml");
 
+        public RssAggregatorTests()
+        {
+            new WorkerRole().Initialize();
+        }
+
         private Feed NewFeed()
         {
             var feed = new Feed(title, category) { Owner = "alex" };
@@ -51,20 +56,6 @@ namespace Tests
             Assert.Equal(new[] { Source1, Source2 }, stored.GetUrls().Select(u => u.Url));
             context.UpdatedFeed(stored);
             Assert.DoesNotContain(title, (context.GetFeedToUpdate(1, 1000) ?? new Feed[0]).Select(f => f.Title));
-        }
-
-        [Fact]
-        public void RemovingAFeedDeletesItsRowsAndQueuesItsBlob()
-        {
-            var queue = new QueueDeleteBlob();
-            Drain(queue);
-            context.AddFeed(NewFeed());
-            string rowKey = context.Feeds.Where(f => f.Title == title).ToList().Single().RowKey;
-
-            Assert.True(context.RemoveFeed(category, title));
-            Assert.Empty(new RSSAggregatorContext().Feeds.Where(f => f.Title == title).ToList());
-            Assert.Empty(context.GetRssLinks(rowKey));
-            Assert.Equal(new[] { category + ":" + title }, Drain(queue));
         }
 
         [Fact]
@@ -106,6 +97,7 @@ namespace Tests
         {
             Drain(new QueueDeleteBlob());
             context.AddFeed(NewFeed());
+            string rowKey = context.Feeds.Where(f => f.Title == title).ToList().Single().RowKey;
             browser.Get(Site.RssAggregator + "Manager/DeleteFeed.aspx");
 
             browser.Post(null, "TbCategory", category, "TbTitle", "", "Button1", "Delete");
@@ -113,13 +105,13 @@ namespace Tests
             browser.Post(null, "TbCategory", category, "TbTitle", title, "Button1", "Delete");
             Assert.Contains(">Removed<", browser.Html);
             Assert.Empty(new RSSAggregatorContext().Feeds.Where(f => f.Title == title).ToList());
+            Assert.Empty(context.GetRssLinks(rowKey));
             Assert.Equal(new[] { category + ":" + title }, Drain(new QueueDeleteBlob()));
         }
 
         [Fact]
         public void TheWorkerPublishesAFeedCutAtItsNumberOfPosts()
         {
-            Assert.True(new WorkerRole().Initialize());
             WorkerRole.SaveRssInBlob(NewFeed());
 
             Assert.Equal(new[] { "S1 item 3", "S2 item 2", "S1 item 2" }, Titles("http://127.0.0.1:10000/devstoreaccount1/" + category + "/" + title));
@@ -128,7 +120,6 @@ namespace Tests
         [Fact]
         public void TheWorkerDeletesEveryBlobNamedInTheDeleteQueue()
         {
-            Assert.True(new WorkerRole().Initialize());
             var queue = new QueueDeleteBlob();
             Drain(queue);
             Feed[] feeds = { NewFeed(), NewFeed() };

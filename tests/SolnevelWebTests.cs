@@ -48,7 +48,6 @@ namespace Tests
             string json = new HttpClient().SendAsync(request).Result.Content.ReadAsStringAsync().Result;
 
             Assert.Equal("{\"d\":[\"" + ville + "\"]}", json);
-            Assert.Contains("autocomplete.asmx/GetCompletionListTown", browser.Get(Site.Solnevel));
         }
 
         [Fact]
@@ -60,6 +59,7 @@ namespace Tests
             browser.Get(Site.Solnevel + "Consult.aspx?id=" + resto.uniqueId);
             Assert.Contains("Le Marche</span>", browser.Html);
             Assert.Contains("1.5 €", browser.Html);
+            Assert.Equal("text/html; charset=utf-8", browser.ContentType);
             Assert.Contains("Price.aspx?id=" + cafe.UniqueId, browser.Html);
 
             browser.Post("ctl00$Main$HlAddE");

@@ -1,4 +1,4 @@
 <%@ Page Title="Carnet d'anniversaires" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" Inherits="CarnetAnniversaires_WebRole._Default" %>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
-    <p>Alerte ajoutée. <a href="RssAnniversaire.ashx?UserId=jdupont">Mes alertes</a></p>
+    <p>Alerte ajoutée.</p>
 </asp:Content>

@@ -10,8 +10,7 @@ namespace Microsoft.ServiceHosting.ServiceRuntime
 {
     public enum RoleStatus
     {
-        Healthy,
-        Unhealthy
+        Healthy
     }
 
     public abstract class RoleEntryPoint

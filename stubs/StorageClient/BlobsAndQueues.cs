@@ -24,6 +24,21 @@ namespace Microsoft.Samples.ServiceHosting.StorageClient
     {
         private readonly CloudBlobClient client;
 
+        /// <summary>
+        /// Mono's HttpWebRequest, on a connection kept alive, now and then fails a request that the
+        /// emulator has carried out, and the storage library then sends it again (a deleted message
+        /// answers 404 the second time): every request here gets a connection of its own.
+        /// </summary>
+        static BlobStorage()
+        {
+            OperationContext.GlobalSendingRequest += CloseAfterResponse;
+        }
+
+        internal static void CloseAfterResponse(object sender, RequestEventArgs e)
+        {
+            e.Request.KeepAlive = false;
+        }
+
         private BlobStorage(StorageAccountInfo account)
         {
             client = new CloudBlobClient(account.BaseUri, new StorageCredentials(account.AccountName, account.Base64Key));
@@ -156,6 +171,11 @@ namespace Microsoft.Samples.ServiceHosting.StorageClient
     public class QueueStorage
     {
         private readonly CloudQueueClient client;
+
+        static QueueStorage()
+        {
+            OperationContext.GlobalSendingRequest += BlobStorage.CloseAfterResponse;
+        }
 
         private QueueStorage(StorageAccountInfo account)
         {

@@ -1,5 +1,5 @@
-// Part of the TableServer stand-in: the $filter expressions that DataServiceContext writes
-// (eq ne lt le gt ge, and or not, parentheses; string, datetime, guid, number and boolean literals).
+// Part of the TableServer stand-in: the $filter expressions that this program's queries produce
+// (eq, ge, lt joined by and, parentheses; string and datetime literals).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,7 +9,7 @@ namespace TableServer
 {
     public class Filter
     {
-        static readonly Regex Token = new Regex(@"\s*(?:(?<lit>(?:datetime|guid)?'(?:[^']|'')*')|(?<sym>[(),])|(?<num>-?\d+(?:\.\d+)?(?:[eE][-+]?\d+)?[LlMmDdFf]?)|(?<word>[A-Za-z_][A-Za-z0-9_]*))");
+        static readonly Regex Token = new Regex(@"\s*(?:(?<lit>(?:datetime)?'(?:[^']|'')*')|(?<sym>[()])|(?<word>[A-Za-z_][A-Za-z0-9_]*))");
         readonly List<Match> tokens = new List<Match>();
         readonly Func<Dictionary<string, Property>, object> root;
         int position;
@@ -25,7 +25,7 @@ namespace TableServer
                 tokens.Add(m);
                 at += m.Length;
             }
-            root = Or();
+            root = And();
             if (position != tokens.Count)
                 throw new FormatException("Bad $filter: " + text);
         }
@@ -40,43 +40,24 @@ namespace TableServer
             return position < tokens.Count ? tokens[position].Value.Trim() : null;
         }
 
-        Func<Dictionary<string, Property>, object> Or()
-        {
-            var left = And();
-            while (Peek() == "or")
-            {
-                position++;
-                var l = left;
-                var r = And();
-                left = e => l(e) as bool? == true || r(e) as bool? == true;
-            }
-            return left;
-        }
-
         Func<Dictionary<string, Property>, object> And()
         {
-            var left = Not();
+            var left = Comparison();
             while (Peek() == "and")
             {
                 position++;
                 var l = left;
-                var r = Not();
+                var r = Comparison();
                 left = e => l(e) as bool? == true && r(e) as bool? == true;
             }
             return left;
         }
 
-        Func<Dictionary<string, Property>, object> Not()
+        Func<Dictionary<string, Property>, object> Comparison()
         {
-            if (Peek() == "not")
-            {
-                position++;
-                var inner = Not();
-                return e => !(inner(e) as bool? == true);
-            }
             var left = Primary();
             string op = Peek();
-            if (op == "eq" || op == "ne" || op == "lt" || op == "le" || op == "gt" || op == "ge")
+            if (op == "eq" || op == "lt" || op == "ge")
             {
                 position++;
                 var right = Primary();
@@ -93,7 +74,7 @@ namespace TableServer
             string text = token.Value.Trim();
             if (text == "(")
             {
-                var inner = Or();
+                var inner = And();
                 if (Peek() != ")")
                     throw new FormatException("Missing ) in $filter");
                 position++;
@@ -102,75 +83,30 @@ namespace TableServer
             if (token.Groups["lit"].Success)
             {
                 int quote = text.IndexOf('\'');
-                object value = Convert(text.Substring(0, quote), text.Substring(quote + 1, text.Length - quote - 2).Replace("''", "'"));
-                return e => value;
+                string value = text.Substring(quote + 1, text.Length - quote - 2).Replace("''", "'");
+                object literal = quote > 0 ? (object)ParseDate(value) : value;
+                return e => literal;
             }
-            if (token.Groups["num"].Success)
-            {
-                double number = double.Parse(text.TrimEnd('L', 'l', 'M', 'm', 'D', 'd', 'F', 'f'), CultureInfo.InvariantCulture);
-                return e => number;
-            }
-            if (text == "true" || text == "false")
-            {
-                bool flag = text == "true";
-                return e => flag;
-            }
-            if (text == "null")
-                return e => null;
             return e =>
             {
                 Property p;
-                return TryGet(e, text, out p) ? ConvertEdm(p) : null;
+                if (!e.TryGetValue(text, out p) || p.IsNull)
+                    return null;
+                return p.Type == "Edm.DateTime" ? (object)ParseDate(p.Value) : p.Value;
             };
         }
 
-        static bool TryGet(Dictionary<string, Property> e, string name, out Property p)
+        static DateTime ParseDate(string value)
         {
-            return e.TryGetValue(name, out p) && !p.IsNull;
-        }
-
-        static object Convert(string prefix, string value)
-        {
-            if (prefix == "datetime")
-                return DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-            return value;
-        }
-
-        static object ConvertEdm(Property p)
-        {
-            switch (p.Type)
-            {
-                case "Edm.DateTime":
-                    return DateTime.Parse(p.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-                case "Edm.Int32":
-                case "Edm.Int64":
-                case "Edm.Double":
-                case "Edm.Decimal":
-                case "Edm.Single":
-                    return double.Parse(p.Value, CultureInfo.InvariantCulture);
-                case "Edm.Boolean":
-                    return p.Value == "true";
-                default:
-                    return p.Value;
-            }
+            return DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
         }
 
         static object Compare(string op, object left, object right)
         {
-            if (left == null || right == null)
-                return op == "eq" ? left == right : op == "ne" ? left != right : false;
-            if (left.GetType() != right.GetType())
+            if (left == null || right == null || left.GetType() != right.GetType())
                 return false;
             int c = left is string ? string.CompareOrdinal((string)left, (string)right) : ((IComparable)left).CompareTo(right);
-            switch (op)
-            {
-                case "eq": return c == 0;
-                case "ne": return c != 0;
-                case "lt": return c < 0;
-                case "le": return c <= 0;
-                case "gt": return c > 0;
-                default: return c >= 0;
-            }
+            return op == "eq" ? c == 0 : op == "lt" ? c < 0 : c >= 0;
         }
     }
 }

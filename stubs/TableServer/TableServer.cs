@@ -26,7 +26,7 @@ namespace TableServer
         static readonly XNamespace Atom = "http://www.w3.org/2005/Atom";
         static readonly XNamespace D = "http://schemas.microsoft.com/ado/2007/08/dataservices";
         static readonly XNamespace M = "http://schemas.microsoft.com/ado/2007/08/dataservices/metadata";
-        static readonly Regex Resource = new Regex(@"^/(?<account>[^/]+)/(?<table>[A-Za-z][A-Za-z0-9]*)(\((?<keys>.*)\))?(?<count>/\$count)?$");
+        static readonly Regex Resource = new Regex(@"^/(?<account>[^/]+)/(?<table>[A-Za-z][A-Za-z0-9]*)(\((?<keys>.*)\))?$");
         static readonly Dictionary<string, SortedDictionary<Tuple<string, string>, Dictionary<string, Property>>> Tables =
             new Dictionary<string, SortedDictionary<Tuple<string, string>, Dictionary<string, Property>>>();
 
@@ -59,7 +59,7 @@ namespace TableServer
 
         static void Dispatch(HttpListenerRequest request, HttpListenerResponse response)
         {
-            string method = request.Headers["X-HTTP-Method"] ?? request.HttpMethod;
+            string method = request.HttpMethod;
             Match match = Resource.Match(Uri.UnescapeDataString(request.Url.AbsolutePath));
             if (!match.Success)
             {
@@ -91,7 +91,10 @@ namespace TableServer
 
             SortedDictionary<Tuple<string, string>, Dictionary<string, Property>> rows;
             if (!Tables.TryGetValue(table, out rows))
-                Tables[table] = rows = NewTable();
+            {
+                Error(response, 404, "TableNotFound", "The table specified does not exist.");
+                return;
+            }
             Dictionary<string, Property> entity = null;
             if (key != null)
                 rows.TryGetValue(key, out entity);
@@ -114,11 +117,7 @@ namespace TableServer
                         if (options.ContainsKey("$top"))
                             found = found.Take(int.Parse(options["$top"]));
                     }
-                    if (match.Groups["count"].Success)
-                    {
-                        Write(response, 200, "text/plain;charset=utf-8", found.Count().ToString(), "2.0;");
-                    }
-                    else if (key != null && entity == null)
+                    if (key != null && entity == null)
                         Error(response, 404, "ResourceNotFound", "The specified resource does not exist.");
                     else if (key != null)
                         Write(response, 200, "application/atom+xml;charset=utf-8", EntryXml(baseUri, table, entity, true).ToString(), "1.0;");
@@ -150,7 +149,6 @@ namespace TableServer
                     Write(response, 201, "application/atom+xml;charset=utf-8", EntryXml(baseUri, table, inserted, true).ToString(), "1.0;");
                     return;
                 case "MERGE":
-                case "PUT":
                 case "DELETE":
                     if (entity == null)
                     {
@@ -162,8 +160,6 @@ namespace TableServer
                     else
                     {
                         Dictionary<string, Property> changes = ReadProperties(request);
-                        if (method == "PUT")
-                            entity.Clear();
                         foreach (var change in changes)
                             entity[change.Key] = change.Value;
                         entity["PartitionKey"] = new Property { Value = key.Item1 };

@@ -61,7 +61,9 @@ start_web() {
   mkdir -p "$RUN/nginx"
   {
     echo "daemon off; pid $RUN/nginx/nginx.pid; error_log $RUN/nginx/error.log;"
-    echo "events {} http { access_log $RUN/nginx/access.log; client_body_temp_path $RUN/nginx/body; fastcgi_temp_path $RUN/nginx/fastcgi; charset utf-8;"
+    echo "events {} http { access_log $RUN/nginx/access.log; client_body_temp_path $RUN/nginx/body; fastcgi_temp_path $RUN/nginx/fastcgi;"
+    # pages as UTF-8 (fastcgi-mono-server4 drops the charset); feeds keep their own XML declaration
+    echo "charset utf-8; charset_types text/html;"
     for app in "${APPS[@]}"; do
       set -- $app
       echo "server { listen 127.0.0.1:$3; root $ROOT/$2; location / { fastcgi_pass 127.0.0.1:$4; include /etc/nginx/fastcgi_params;"

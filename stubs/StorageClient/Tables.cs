@@ -78,10 +78,7 @@ namespace Microsoft.Samples.ServiceHosting.StorageClient
         private static bool IsTransient(Exception e)
         {
             var storage = e as Microsoft.WindowsAzure.Storage.StorageException;
-            if (storage != null)
-                return storage.RequestInformation.HttpStatusCode == 0 || storage.RequestInformation.HttpStatusCode >= 500;
-            var web = e as WebException;
-            return web != null && (web.Response == null || (int)((HttpWebResponse)web.Response).StatusCode >= 500);
+            return storage != null && (storage.RequestInformation.HttpStatusCode == 0 || storage.RequestInformation.HttpStatusCode >= 500);
         }
     }
 

@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Data.Services.Client;
 using System.Net;
 using System.Net.Http;
 using System.ServiceModel.Syndication;
 using System.Text;
+using System.Threading.Tasks;
 using System.Xml;
 using CarnetAnniversaires.Metier;
 using CarnetAnniversaires_WorkerRole;
@@ -34,13 +36,26 @@ namespace Tests
         }
 
         [Fact]
-        public void ABirthdayIsStoredUnderItsUserAndDate()
+        public void BirthdaysAreStoredUnderTheirUserDateAndNamesAndARefusedOneIsNotSentAgain()
         {
             string user = Site.Unique("u");
             service.CreerAnniversaire(user, 3, 21, "Martin", "Marie", 1980, "Amis");
+            service.CreerAnniversaire(user, 3, 21, "Roux", "Paul", 1975, "Travail");
+            Assert.Throws<DataServiceRequestException>(() => service.CreerAnniversaire(user, 3, 21, "Roux", "Paul", 1975, "Travail"));
+            service.CreerAnniversaire(user, 4, 2, "Blanc", "Eva", 2001, "Famille");
 
-            Anniversaire stored = service.Anniversaires.Where(a => a.PartitionKey == user).ToList().Single();
-            Assert.Equal(new object[] { "3_21", "Martin", "Marie", 1980, "Amis" }, new object[] { stored.RowKey, stored.nom, stored.prenom, stored.annee, stored.categorie });
+            Anniversaire[] stored = service.Anniversaires.Where(a => a.PartitionKey == user).ToArray();
+            Assert.Equal(new[] { "3_21_Martin_Marie", "3_21_Roux_Paul", "4_2_Blanc_Eva" }, stored.Select(a => a.RowKey));
+            Assert.Equal(new object[] { "Martin", "Marie", 1980, "Amis" }, new object[] { stored[0].nom, stored[0].prenom, stored[0].annee, stored[0].categorie });
+        }
+
+        [Fact]
+        public void BirthdaysCreatedFromSeveralThreadsAtOnceAreAllStored()
+        {
+            string user = Site.Unique("u");
+            Parallel.For(0, 40, new ParallelOptions { MaxDegreeOfParallelism = 8 }, i =>
+                AnniversaireService.GetInstance().CreerAnniversaire(user, 1 + i % 12, 1 + i / 12, "Nom" + i, "Prenom", 1990, "Amis"));
+            Assert.Equal(40, service.Anniversaires.Where(a => a.PartitionKey == user).ToArray().Length);
         }
 
         [Fact]
@@ -59,19 +74,24 @@ namespace Tests
         [Fact]
         public void TheCreatePageStoresTheBirthdayAndTheHomePageAlertsItsUser()
         {
+            foreach (Anniversaire stored in service.Anniversaires.ToList())
+                service.DeleteObject(stored);
+            service.SaveChanges();
+            browser.Get(Site.Carnet);
+            Assert.Equal(HttpStatusCode.OK, browser.Status);
+
             browser.Get(Site.Carnet + "Creer.aspx");
             DateTime clicked = DateTime.UtcNow;
             browser.Post(null, "ctl00$ContentPlaceHolder1$CreerAnniversaireButton", "Créer");
             Assert.Equal(HttpStatusCode.OK, browser.Status);
-            Anniversaire created = service.Anniversaires.Where(a => a.PartitionKey == "jdupont" && a.RowKey == "12_24").ToList().Single();
+            Anniversaire created = service.Anniversaires.Where(a => a.PartitionKey == "jdupont" && a.RowKey == "12_24_Dupont_Jean").ToList().Single();
             Assert.True(created.Timestamp >= clicked);
 
-            Anniversaire first = service.Anniversaires.First();
-            int before = FeedTitles(first.PartitionKey).Length;
+            int before = FeedTitles("jdupont").Length;
             browser.Get(Site.Carnet);
-            string[] titles = FeedTitles(first.PartitionKey);
+            string[] titles = FeedTitles("jdupont");
             Assert.Equal(before + 1, titles.Length);
-            Assert.Equal("Anniversaire de " + first.prenom + " " + first.nom + " le " + first.RowKey, titles.Last());
+            Assert.Equal("Anniversaire de Jean Dupont le 12_24", titles.Last());
         }
 
         [Fact]

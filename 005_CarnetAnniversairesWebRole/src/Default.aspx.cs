@@ -12,9 +12,10 @@ namespace CarnetAnniversaires_WebRole {
     public partial class _Default : System.Web.UI.Page {
         protected void Page_Load(object sender, EventArgs e) {
             AnniversaireService s = AnniversaireService.GetInstance();
-            // First() throws InvalidOperationException when no birthday is stored, so this page
-            // fails on an empty notebook; the alert runs on every load, postbacks included.
-            RssAnniversaire.AddAlert(s.Anniversaires.First(), "c'est l'anniversaire de jean");
+            // No alert while no birthday is stored; the alert runs on every load, postbacks included.
+            Anniversaire premier = s.Anniversaires.FirstOrDefault();
+            if (premier != null)
+                RssAnniversaire.AddAlert(premier, "c'est l'anniversaire de jean");
         }
     }
 }

@@ -20,7 +20,8 @@ namespace RssAlerts
         {
 
             context.Response.ContentType = "application/rss+xml";
-            context.Response.ContentEncoding = Encoding.UTF8;
+            // AddAlert stores the feed as UTF-16.
+            context.Response.ContentEncoding = Encoding.Unicode;
             context.Response.Cache.SetCacheability(HttpCacheability.Public);
             context.Response.BufferOutput = false;
 
@@ -50,7 +51,7 @@ namespace RssAlerts
 
             MemoryStream ms = FileBlobManager.GetFileInBlob(Anniv.PartitionKey);
 
-            SyndicationItem si = new SyndicationItem("Anniversaire de " + Anniv.prenom + " " + Anniv.nom + " le " + Anniv.RowKey, Message, null);
+            SyndicationItem si = new SyndicationItem("Anniversaire de " + Anniv.prenom + " " + Anniv.nom + " le " + CarnetAnniversaires.Metier.Anniversaire.GetMoisFromRowKey(Anniv.RowKey) + "_" + CarnetAnniversaires.Metier.Anniversaire.GetJourFromRowKey(Anniv.RowKey), Message, null);
 
             SyndicationFeed sf;
 

@@ -33,9 +33,9 @@ namespace CarnetAnniversaires.Metier
             // Partitioning by user keeps each user's birthdays together, so a query filtered on
             // PartitionKey returns just that user's book.
             this.PartitionKey = in_userId;
-            // The row key holds only the date, not the names. Two people sharing a birthday under
-            // the same user map to the same PartitionKey/RowKey.
-            this.RowKey = GetFromKeyFromMoisEtJour(in_mois, in_jour);
+            // The row key starts with the date and ends with the names, so two people sharing a
+            // birthday under the same user get rows of their own.
+            this.RowKey = GetFromKeyFromMoisEtJour(in_mois, in_jour) + "_" + in_nom + "_" + in_prenom;
             this.nom = in_nom;
             this.prenom = in_prenom;
         }
@@ -45,7 +45,7 @@ namespace CarnetAnniversaires.Metier
         /// </summary>
         /// <param name="in_rowKey">A Row Key</param>
         /// <returns>The Mois</returns>
-        internal static string GetMoisFromRowKey(string in_rowKey)
+        public static string GetMoisFromRowKey(string in_rowKey)
         {
             // Assumes a key built by GetFromKeyFromMoisEtJour. The placeholder "EMPTY" has no
             // underscore, so reading the Jour from it throws IndexOutOfRangeException.
@@ -57,7 +57,7 @@ namespace CarnetAnniversaires.Metier
         /// </summary>
         /// <param name="in_rowKey">A Row Key</param>
         /// <returns>The Jour</returns>
-        internal static string GetJourFromRowKey(string in_rowKey)
+        public static string GetJourFromRowKey(string in_rowKey)
         {
             return in_rowKey.Split('_')[1];
         }
@@ -71,8 +71,6 @@ namespace CarnetAnniversaires.Metier
         internal static string GetFromKeyFromMoisEtJour(int in_mois, int in_jour)
         {
             // Unpadded, so keys sort as strings rather than by date: "10_1" sorts before "2_1".
-            // Each user can hold only one row per month-and-day pair, so a second birthday on the
-            // same date collides with the existing key.
             return string.Format("{0}_{1}", in_mois, in_jour);
         }
 
@@ -87,17 +85,16 @@ namespace CarnetAnniversaires.Metier
     /// </summary>
     public class AnniversaireService : TableStorageDataServiceContext
     {
-        //The singleton instance
+        //The singleton instance, one per thread: a DataServiceContext is not thread-safe
+        [ThreadStatic]
         private static AnniversaireService singleton = null;
 
         /// <summary>
         /// Provides an instance of the AnniversaireService, initialized and stuff. This an exercise for the reader to figure out why this is called singleton.
         /// </summary>
-        /// <returns>An instance of the AnniversaireService class. Always returns the same instance because we have to be economical and stuff.</returns>
+        /// <returns>An instance of the AnniversaireService class. Always returns the same instance to the same thread because we have to be economical and stuff.</returns>
         public static AnniversaireService GetInstance()
         {
-            // The check and the assignment are not synchronized. Concurrent first calls can each
-            // build and initialize a separate instance, and the last one assigned wins.
             if (null == singleton)
             {
                 StorageAccountInfo accountInfo = StorageAccountInfo.GetAccountInfoFromConfiguration("TableStorageEndpoint");
@@ -163,8 +160,16 @@ namespace CarnetAnniversaires.Metier
             //Add to source collection
             this.AddObject("Anniversaires", source);
 
-            //Save Changes
-            SaveChanges();
+            //Save Changes; a refused birthday is not sent again by the next save
+            try
+            {
+                SaveChanges();
+            }
+            catch (DataServiceRequestException)
+            {
+                Detach(source);
+                throw;
+            }
 
             return source;
         }

@@ -21,7 +21,7 @@ namespace MyCloudHelpers
                 queueStorage = storageAccount.CreateCloudQueueClient();
                             //Create a queue client for interacting with the queue service
 
-                CloudQueue queue = queueStorage.GetQueueReference("TweetsToSearch");
+                CloudQueue queue = queueStorage.GetQueueReference("tweetstosearch");
                 // Creates the queue only when it is absent, so calling AppStart again leaves an
                 // existing queue and its messages in place.
                 queue.CreateIfNotExist();

@@ -1,7 +1,6 @@
 // Stand-in for the blob and queue part of Microsoft.Samples.ServiceHosting.StorageClient (sample
 // library of the early Windows Azure SDK, not served by any registry). Only the members this program
 // calls; the work is handed on to the storage emulator (Azurite) through WindowsAzure.Storage.
-// Queue names are lowercased, as the emulator accepts only lowercase names.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -189,7 +188,7 @@ namespace Microsoft.Samples.ServiceHosting.StorageClient
 
         public MessageQueue GetQueue(string queueName)
         {
-            return new MessageQueue(client.GetQueueReference(queueName.ToLowerInvariant()));
+            return new MessageQueue(client.GetQueueReference(queueName));
         }
     }
 

@@ -1,8 +1,8 @@
 // Stand-in for the Windows Azure SDK 1.x assemblies (Microsoft.WindowsAzure.ServiceRuntime,
 // Microsoft.WindowsAzure.Diagnostics, Microsoft.WindowsAzure.StorageClient): only the members this
 // program calls. Settings come from the running application's appSettings; queues are handed on to
-// the storage emulator (Azurite) through WindowsAzure.Storage, their names lowercased as the emulator
-// accepts only lowercase names. RoleHost raises RoleEnvironment.Changing when a role's settings change.
+// the storage emulator (Azurite) through WindowsAzure.Storage. RoleHost raises RoleEnvironment.Changing
+// when a role's settings change.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -52,7 +52,7 @@ namespace Microsoft.WindowsAzure.StorageClient
 
         public CloudQueue GetQueueReference(string queueAddress)
         {
-            return new CloudQueue(client.GetQueueReference(queueAddress.ToLowerInvariant()));
+            return new CloudQueue(client.GetQueueReference(queueAddress));
         }
     }
 

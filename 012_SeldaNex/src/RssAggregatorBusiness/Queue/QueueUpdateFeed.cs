@@ -30,9 +30,8 @@ namespace SeldaNex.RssAggregatorBusiness.Queue
         {
             account = StorageAccountInfo.GetDefaultQueueStorageAccountFromConfiguration();
             service = QueueStorage.Create(account);
-            // This name differs in spelling and case from the delete queue, so the two stay
-            // separate queues.
-            queue = service.GetQueue("queueUpdateBlob");
+            // Queue names are lowercase only.
+            queue = service.GetQueue("queueupdateblob");
 
             if (!queue.DoesQueueExist())
             {

@@ -20,8 +20,10 @@ namespace Solnevel_WebRole
         protected void Bt_create_Click(object sender, EventArgs e)
         {
             var svc = BusinessFacade.CreerFacade().GetRestoService();
-            // The postal code is parsed with int.Parse, so the page depends on its validators
-            // having accepted a number first.
+            // The postal code is parsed with int.Parse, so the validators must have accepted a
+            // number first, on the server too.
+            if (!Page.IsValid)
+                return;
             svc.CreerRestoPar("Anonyme",TB_Nom.Text,TB_Adr1.Text, TB_Adr2.Text ,int.Parse(TB_codepostal.Text),TB_ville.Text,TB_site.Text,TB_tel.Text);
         }
 }

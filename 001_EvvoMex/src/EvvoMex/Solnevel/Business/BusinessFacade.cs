@@ -19,11 +19,14 @@ namespace EvvoMex.Solnevel.Business
 		/// </summary>
 		public static BusinessFacade CreerFacade()
 		{
-			if (instance == null)
+			lock (verrou)
 			{
-					StorageAccountInfo info = StorageAccountInfo.GetAccountInfoFromConfiguration("TableStorageEndpoint");
-					if (info == null) return null;
-					instance = new BusinessFacade(info);
+				if (instance == null)
+				{
+						StorageAccountInfo info = StorageAccountInfo.GetAccountInfoFromConfiguration("TableStorageEndpoint");
+						if (info == null) return null;
+						instance = new BusinessFacade(info);
+				}
 			}
 			return instance;
 		}
@@ -52,6 +55,7 @@ namespace EvvoMex.Solnevel.Business
 		}
 
 		private static BusinessFacade instance = null;
+		private static readonly object verrou = new object();
 
 
 	}

@@ -65,7 +65,7 @@ namespace EvvoMex.Solnevel.Business.Table
         {
             // Only departments 1 to 99 are accepted; anything else is logged and yields null
             // before any storage call.
-            if (in_dep == 0 || in_dep >= 100)
+            if (in_dep < 1 || in_dep >= 100)
             {
                 RoleManager.WriteToLog("Information", "RestoService, CreerRestoPar : Valeur incorrecte pour département");
                 return null;
@@ -77,11 +77,12 @@ namespace EvvoMex.Solnevel.Business.Table
             }
             else
             {
+                Resto createdResto = null;
                 try
                 {
                     // The department becomes a five-digit postal-style value, e.g. department 75
                     // gives 75000.
-                    Resto createdResto = new Resto(in_idCreator, in_nom, in_dep * 1000, in_ville);
+                    createdResto = new Resto(in_idCreator, in_nom, in_dep * 1000, in_ville);
 
                     // Duplicate check compares accent-free names within the town, so "Café" and
                     // "Cafe" count as the same restaurant and the existing one is returned.
@@ -104,6 +105,8 @@ namespace EvvoMex.Solnevel.Business.Table
                 }
                 catch (DataServiceRequestException)
                 {
+                    // Not tracked any more, so the next save on this context does not send it again
+                    Detach(createdResto);
                     RoleManager.WriteToLog("Information", "RestoService, CreerResto : Entry already exists !");
                     return null;
                 }
@@ -150,9 +153,10 @@ namespace EvvoMex.Solnevel.Business.Table
                 }
 
 
+                Resto createdResto = null;
                 try
                 {
-                    Resto createdResto = new Resto(in_idCreator, in_nom, in_codePostal, in_ville);
+                    createdResto = new Resto(in_idCreator, in_nom, in_codePostal, in_ville);
                     createdResto.site = in_siteWeb;
                     createdResto.adr1 = in_adr1;
                     createdResto.adr2 = in_adr2;
@@ -176,6 +180,8 @@ namespace EvvoMex.Solnevel.Business.Table
                 }
                 catch (DataServiceRequestException)
                 {
+                    // Not tracked any more, so the next save on this context does not send it again
+                    Detach(createdResto);
                     RoleManager.WriteToLog("Information", "RestoService, CreerResto : Entry already exists !");
                     return null;
                 }
@@ -286,9 +292,10 @@ namespace EvvoMex.Solnevel.Business.Table
         /// </summary>
         public Element CreerElement(string in_restoId, string in_element, string in_categorie, string in_description)
         {
+            Element createdElement = null;
             try
             {
-                Element createdElement = new Element(in_restoId, in_element, ANONYMOUS, in_categorie, in_description);
+                createdElement = new Element(in_restoId, in_element, ANONYMOUS, in_categorie, in_description);
 
                 AddObject("Elements", createdElement);
                 SaveChanges();
@@ -297,6 +304,7 @@ namespace EvvoMex.Solnevel.Business.Table
             }
             catch (DataServiceRequestException)
             {
+                Detach(createdElement);
                 RoleManager.WriteToLog("Information", "RestoService, CreerElement : Entry already exists !");
                 return null;
             }
@@ -342,9 +350,10 @@ namespace EvvoMex.Solnevel.Business.Table
 
         public DetailPrix AjouterPrix(string in_elementID, double in_prix)
         {
+            DetailPrix createdPrix = null;
             try
             {
-                DetailPrix createdPrix = new DetailPrix(in_elementID, in_prix, ANONYMOUS);
+                createdPrix = new DetailPrix(in_elementID, in_prix, ANONYMOUS);
 
                 AddObject("DetailPrix", createdPrix);
                 SaveChanges();
@@ -353,6 +362,7 @@ namespace EvvoMex.Solnevel.Business.Table
             }
             catch (DataServiceRequestException)
             {
+                Detach(createdPrix);
                 RoleManager.WriteToLog("Information", "RestoService, CreerElement : Entry already exists !");
                 return null;
             }

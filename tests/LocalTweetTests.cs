@@ -42,6 +42,10 @@ namespace Tests
             Assert.Equal(2, Tweets());
             Assert.Contains("<b>ines</b>", browser.Html);
             Assert.Contains("<b>camille</b>", browser.Html);
+
+            browser.Get(Home + "TwittList?SearchText=" + WebUtility.UrlEncode("cafe #caen") + "&latit=49.18&longit=-0.37&distance=5&nb=10");
+            Assert.Equal(1, Tweets());
+            Assert.Contains("<b>ines</b>", browser.Html);
         }
 
         [Fact]

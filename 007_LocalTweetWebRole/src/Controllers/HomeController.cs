@@ -75,7 +75,7 @@ src='http://pagead2.googlesyndication.com/pagead/show_ads.js'>
                     url += nb;
                 }
             }
-            if (!string.IsNullOrEmpty(SearchText)) url += "&q=" + SearchText;
+            if (!string.IsNullOrEmpty(SearchText)) url += "&q=" + Url.Encode(SearchText);
 
             bool hasPos = false;
             if (latit != null && longit != null && latit != "" && longit != "")

@@ -175,11 +175,16 @@ namespace SeldaNex.RSSAggregator_WorkerRole
             ILocalResource localStorage = RoleManager.GetLocalResource("rssrepository");
             string fileName = Path.Combine(localStorage.RootPath, metaData["Filename"]);
             Stream stream = rss.GetAgregatorAsStream(fileName, numberOfPosts);
-            BlobContents blobContents = new BlobContents(stream);
-            GetContainer(rss.Category).CreateBlob(blobProperties, blobContents, true);
-            // The stream is closed only after the upload completes, since BlobContents reads from
-            // it.
-            stream.Close();
+            try
+            {
+                BlobContents blobContents = new BlobContents(stream);
+                GetContainer(rss.Category).CreateBlob(blobProperties, blobContents, true);
+            }
+            finally
+            {
+                // Closed after the upload, since BlobContents reads from it, and when it fails.
+                stream.Close();
+            }
         }
 
         /// <summary>

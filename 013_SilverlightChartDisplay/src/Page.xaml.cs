@@ -45,8 +45,10 @@ namespace SilverlightChartDisplay
             String decimalSeparateur = numberFormat.NumberDecimalSeparator;
 
             // Reading Result throws when the request failed, and that error reaches the
-            // application's unhandled-exception handler.
-            XDocument document = XDocument.Load(e.Result);
+            // application's unhandled-exception handler. The response is closed once read.
+            XDocument document;
+            using (System.IO.Stream stream = e.Result)
+                document = XDocument.Load(stream);
             IEnumerable<XElement> rootChildren = document.Elements().First().Descendants();
 
             foreach (XElement item in rootChildren)
@@ -72,8 +74,8 @@ namespace SilverlightChartDisplay
                 // Items without a "dateSaisie" element are skipped.
                 if (date.CompareTo(DateTime.MinValue) != 0)
                 {
-                    // A repeated date makes Add throw.
-                    results.Add(date, value);
+                    // A repeated date keeps the last price read.
+                    results[date] = value;
                 }
             }
 
@@ -97,9 +99,9 @@ namespace SilverlightChartDisplay
             dataSeries1.Width = this.ActualWidth;
 
             Int32 nb = values.Count;
-            // With no dated entries, Min throws.
-            DateTime minDate = values.Keys.Select(date => date).Min();
-            DateTime maxDate = values.Keys.Select(date => date).Max();
+            // With no dated entries, both are DateTime.MinValue.
+            DateTime minDate = values.Keys.Select(date => date).DefaultIfEmpty().Min();
+            DateTime maxDate = values.Keys.Select(date => date).DefaultIfEmpty().Max();
 
             for (int i = 0; i < nb; i++)
             {

@@ -260,8 +260,8 @@ namespace SeldaNex.RssAggregatorBusiness
         {
 
 
-            // Local time, while Init sets this field in UTC.
-            LastUpdateTime = DateTime.Now;
+            // UTC, as Init sets it and as GetFeedToUpdate compares it.
+            LastUpdateTime = DateTime.UtcNow;
 
         }
 

@@ -32,7 +32,7 @@ namespace SeldaNex.RssAggregatorBusiness
         #region Properties
 
         /// <summary>
-        /// Read-only. It is set once by Init to local time, unlike Feed, which uses UTC.
+        /// Set by Init to local time, unlike Feed, which uses UTC; the setter restores the stored value.
         /// </summary>
         public DateTime CreationDate
         {
@@ -41,7 +41,10 @@ namespace SeldaNex.RssAggregatorBusiness
                 return creationDate;
                 
             }
-        
+            set
+            {
+                creationDate = value;
+            }
         }
         public String Title
         {

@@ -36,9 +36,9 @@ namespace CarnetAnniversaires_WorkerRole
         /// </summary>
         public void VerifierAnniversaires()
         {
-            // Same form as the start of an Anniversaire's row key: month_day, unpadded, then '_' and
-            // the names; '`' is the character after '_'.
-            string aujourdhui = string.Format("{0}_{1}", DateTime.Today.Month, DateTime.Today.Day);
+            // The start of an Anniversaire's row key, then '_' and the names; '`' is the character
+            // after '_'.
+            string aujourdhui = Anniversaire.GetFromKeyFromMoisEtJour(DateTime.Today.Month, DateTime.Today.Day);
             var anniversaires = from a in AnniversaireService.GetInstance().Anniversaires
                                 where a.RowKey.CompareTo(aujourdhui + "_") >= 0 && a.RowKey.CompareTo(aujourdhui + "`") < 0
                                 select a;

@@ -68,7 +68,7 @@ namespace CarnetAnniversaires.Metier
         /// <param name="in_mois">Mois</param>
         /// <param name="in_jour">Jour</param>
         /// <returns>A Row Key</returns>
-        internal static string GetFromKeyFromMoisEtJour(int in_mois, int in_jour)
+        public static string GetFromKeyFromMoisEtJour(int in_mois, int in_jour)
         {
             // Unpadded, so keys sort as strings rather than by date: "10_1" sorts before "2_1".
             return string.Format("{0}_{1}", in_mois, in_jour);

@@ -8,9 +8,8 @@ namespace CarnetAnniversaires_WebRole {
     public partial class Creer : System.Web.UI.Page {
         protected void Click_CreerAnniversaire(Object sender, EventArgs e) {
             AnniversaireService serv = AnniversaireService.GetInstance();
-            // Every click creates the same fixed entry (month 12, day 24, year 1971); the returned
-            // value is not used.
-            Anniversaire anniv = serv.CreerAnniversaire("jdupont", 12, 24, "Dupont", "Jean", 1971, "Famille");
+            // Every click creates the same fixed entry (month 12, day 24, year 1971).
+            serv.CreerAnniversaire("jdupont", 12, 24, "Dupont", "Jean", 1971, "Famille");
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace CarnetAnniversaires_WorkerRole
         {
             // The start of an Anniversaire's row key, then '_' and the names; '`' is the character
             // after '_'.
-            string aujourdhui = Anniversaire.GetFromKeyFromMoisEtJour(DateTime.Today.Month, DateTime.Today.Day);
+            string aujourdhui = Anniversaire.GetRowKeyFromMoisEtJour(DateTime.Today.Month, DateTime.Today.Day);
             var anniversaires = from a in AnniversaireService.GetInstance().Anniversaires
                                 where a.RowKey.CompareTo(aujourdhui + "_") >= 0 && a.RowKey.CompareTo(aujourdhui + "`") < 0
                                 select a;

@@ -25,20 +25,18 @@ namespace RssAlerts
             context.Response.Cache.SetCacheability(HttpCacheability.Public);
             context.Response.BufferOutput = false;
 
-            string User = context.Request["UserId"];
+            string userId = context.Request["UserId"];
 
-            string newUser = User;
-
-            MemoryStream ms = FileBlobManager.GetFileInBlob(newUser);
+            MemoryStream ms = FileBlobManager.GetFileInBlob(userId);
 
             if (ms != null)
             {
                 byte[] buffer = new byte[16 * 1024];
-                int read = ms.Read(buffer, 0, 16 * 1024);
+                int read = ms.Read(buffer, 0, buffer.Length);
                 while (read > 0)
                 {
                     context.Response.OutputStream.Write(buffer, 0, read);
-                    read = ms.Read(buffer, 0, 16 * 1024);
+                    read = ms.Read(buffer, 0, buffer.Length);
                 }
             }
 
@@ -85,14 +83,13 @@ namespace RssAlerts
 
             sf.LastUpdatedTime = DateTime.Now;
 
-            SyndicationFeedFormatter atomFeedFormatter = null;
             // Use Atom feed format
-            atomFeedFormatter = new Atom10FeedFormatter(sf);
+            SyndicationFeedFormatter atomFeedFormatter = new Atom10FeedFormatter(sf);
 
 
             // We use a StringBuilder here because the rss feed will most likely be small, and
             // we will need to turn it into a string to save it in the Blob.
-            StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
 
             // Creating an XMLWriter for the StringBuilder
             XmlWriter xml = XmlWriter.Create(sb);

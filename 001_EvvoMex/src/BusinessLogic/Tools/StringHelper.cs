@@ -16,9 +16,7 @@ namespace BusinessLogic.Tools
         public static string[] SplitWords(string text)
         {
             // Empty entries are dropped, so runs of separators never yield empty words.
-            string[] tabWord = RemoveAccentuation(text).Split(new char[] { ' ', ',', '.', '_', '-', '\'' }, StringSplitOptions.RemoveEmptyEntries);
-
-            return tabWord;
+            return RemoveAccentuation(text).Split(new char[] { ' ', ',', '.', '_', '-', '\'' }, StringSplitOptions.RemoveEmptyEntries);
         }
     }
 }

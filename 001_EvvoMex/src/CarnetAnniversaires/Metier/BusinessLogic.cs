@@ -35,7 +35,7 @@ namespace CarnetAnniversaires.Metier
             this.PartitionKey = in_userId;
             // The row key starts with the date and ends with the names, so two people sharing a
             // birthday under the same user get rows of their own.
-            this.RowKey = GetFromKeyFromMoisEtJour(in_mois, in_jour) + "_" + in_nom + "_" + in_prenom;
+            this.RowKey = GetRowKeyFromMoisEtJour(in_mois, in_jour) + "_" + in_nom + "_" + in_prenom;
             this.nom = in_nom;
             this.prenom = in_prenom;
         }
@@ -47,7 +47,7 @@ namespace CarnetAnniversaires.Metier
         /// <returns>The Mois</returns>
         public static string GetMoisFromRowKey(string in_rowKey)
         {
-            // Assumes a key built by GetFromKeyFromMoisEtJour. The placeholder "EMPTY" has no
+            // Assumes a key built by GetRowKeyFromMoisEtJour. The placeholder "EMPTY" has no
             // underscore, so reading the Jour from it throws IndexOutOfRangeException.
             return in_rowKey.Split('_')[0];
         }
@@ -68,7 +68,7 @@ namespace CarnetAnniversaires.Metier
         /// <param name="in_mois">Mois</param>
         /// <param name="in_jour">Jour</param>
         /// <returns>A Row Key</returns>
-        public static string GetFromKeyFromMoisEtJour(int in_mois, int in_jour)
+        public static string GetRowKeyFromMoisEtJour(int in_mois, int in_jour)
         {
             // Unpadded, so keys sort as strings rather than by date: "10_1" sorts before "2_1".
             return string.Format("{0}_{1}", in_mois, in_jour);

@@ -32,13 +32,13 @@ namespace SolnevelBusiness_WebRole
         {
             var svc = BusinessFacade.CreerFacade().GetRestoService();
 
-            var in_element = svc.CreerElement(Request.QueryString["id"], T_El.Text, T_Cat.Text, T_Descr.Text);
+            var element = svc.CreerElement(Request.QueryString["id"], T_El.Text, T_Cat.Text, T_Descr.Text);
             double d;
             // The price is optional; an empty or unparsable value still leaves the dish created,
             // only without a price.
             if(!string.IsNullOrEmpty( Tb_Price.Text) && double.TryParse(Tb_Price.Text,out d))
             {
-                svc.AjouterPrix(in_element.GetElementID(), d);
+                svc.AjouterPrix(element.GetElementID(), d);
             }
 
             PAddE.Visible = false;

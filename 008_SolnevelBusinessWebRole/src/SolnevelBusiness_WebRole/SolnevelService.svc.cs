@@ -16,6 +16,7 @@ namespace SolnevelBusiness_WebRole
 
     using EvvoMex.Solnevel.Business;
     using EvvoMex.Solnevel.Business.Table;
+    using BusinessLogic.Constant;
     #endregion
 
     /// <summary>
@@ -69,8 +70,7 @@ namespace SolnevelBusiness_WebRole
             // Search results change as visitors add data, so clients and proxies are told not to
             // reuse a cached response.
             WebOperationContext.Current.OutgoingResponse.Headers["Cache-Control"] = "no-cache";
-            var lRestos = BusinessFacade.CreerFacade().GetRestoService().RechercherRestosParVille(name).ToArray();
-            return lRestos;
+            return BusinessFacade.CreerFacade().GetRestoService().RechercherRestosParVille(name).ToArray();
         }
         #endregion
         #region "Element"
@@ -94,9 +94,7 @@ namespace SolnevelBusiness_WebRole
         {
             // The help resource is encoded as ASCII, so any non-ASCII character in it comes out as
             // a question mark.
-            MemoryStream stream = new MemoryStream(ASCIIEncoding.ASCII.GetBytes(SolnevelBusiness_WebRole.WebService.Help));
-
-            return stream;
+            return new MemoryStream(Encoding.ASCII.GetBytes(WebService.Help));
         }
         #endregion
         #region "All In One"
@@ -108,14 +106,14 @@ namespace SolnevelBusiness_WebRole
         {
             try
             {
-                string restoName = WebOperationContext.Current.IncomingRequest.Headers["RestoName"];
-                string restoDpt = WebOperationContext.Current.IncomingRequest.Headers["Departement"];
-                string restoville = WebOperationContext.Current.IncomingRequest.Headers["Ville"];
+                string restoName = WebOperationContext.Current.IncomingRequest.Headers[HeaderValues.RestoName];
+                string restoDpt = WebOperationContext.Current.IncomingRequest.Headers[HeaderValues.RestoDepartement];
+                string restoville = WebOperationContext.Current.IncomingRequest.Headers[HeaderValues.RestoVille];
                 int departement = int.Parse(restoDpt);
-                string elementName = WebOperationContext.Current.IncomingRequest.Headers["ElementName"];
-                string elementDesc = WebOperationContext.Current.IncomingRequest.Headers["Description"];
-                string elementCat = WebOperationContext.Current.IncomingRequest.Headers["Categorie"];
-                string sPrix = WebOperationContext.Current.IncomingRequest.Headers["Prix"];
+                string elementName = WebOperationContext.Current.IncomingRequest.Headers[HeaderValues.ElementName];
+                string elementDesc = WebOperationContext.Current.IncomingRequest.Headers[HeaderValues.ElementDescription];
+                string elementCat = WebOperationContext.Current.IncomingRequest.Headers[HeaderValues.ElementCategorie];
+                string sPrix = WebOperationContext.Current.IncomingRequest.Headers[HeaderValues.ElementPrix];
                 // Prix is parsed with the server thread's culture, so the client must use that
                 // culture's decimal separator.
                 double prix = double.Parse(sPrix, System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat);
@@ -155,12 +153,12 @@ namespace SolnevelBusiness_WebRole
             {
                 rest = CreateRestoFacade(restoName, restoDepartement, restoVille);
             }
-            Element elemnt = svc.GetElementParNomEtResto(rest.uniqueId, elementName);
-            if (elemnt == null)
+            Element element = svc.GetElementParNomEtResto(rest.uniqueId, elementName);
+            if (element == null)
             {
-                elemnt = CreateElementFacade(rest.uniqueId, elementName, elementCategorie, elementDescription);
+                element = CreateElementFacade(rest.uniqueId, elementName, elementCategorie, elementDescription);
             }
-            DetailPrix prixRes = CreateElementPriceFacade(elemnt.UniqueId, prix);
+            DetailPrix prixRes = CreateElementPriceFacade(element.UniqueId, prix);
 
             // True only when the price record was created.
             return prixRes != null;
@@ -171,22 +169,16 @@ namespace SolnevelBusiness_WebRole
        
         private Resto CreateRestoFacade(string in_nom, int in_dep, string in_ville)
         {
-            Resto resto = BusinessFacade.CreerFacade().GetRestoService().CreerRestoAnonyme(in_nom, in_dep, in_ville);
-            
-            return resto;
+            return BusinessFacade.CreerFacade().GetRestoService().CreerRestoAnonyme(in_nom, in_dep, in_ville);
         }
         private Element CreateElementFacade(string in_restoId, string in_element, string in_categorie, string in_description)
         {
-            Element elmt = BusinessFacade.CreerFacade().GetRestoService().CreerElement(in_restoId, in_element, in_categorie, in_description);
-
-            return elmt;
+            return BusinessFacade.CreerFacade().GetRestoService().CreerElement(in_restoId, in_element, in_categorie, in_description);
         }
 
         private DetailPrix CreateElementPriceFacade(string in_elementId, double in_prix)
         {
-            DetailPrix DP = BusinessFacade.CreerFacade().GetRestoService().AjouterPrix(in_elementId, in_prix);
-           
-            return DP;
+            return BusinessFacade.CreerFacade().GetRestoService().AjouterPrix(in_elementId, in_prix);
         }
         #endregion
         #endregion

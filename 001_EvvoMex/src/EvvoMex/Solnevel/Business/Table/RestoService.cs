@@ -208,7 +208,7 @@ namespace EvvoMex.Solnevel.Business.Table
         {
             var result = (from r in Restos
                           where r.PartitionKey.CompareTo(in_villePrefix.RemoveAccentuation()) >= 0 && r.PartitionKey.CompareTo(in_villePrefix.RemoveAccentuation() + "{") < 0
-                          select r).AsEnumerable().OrderBy(v => v.ville).Select((v => v.ville)).Distinct();
+                          select r).AsEnumerable().OrderBy(v => v.ville).Select(v => v.ville).Distinct();
 
             return result.ToArray();
         }
@@ -390,7 +390,7 @@ namespace EvvoMex.Solnevel.Business.Table
 
             // Takes the last row in the order storage returns it, which is not guaranteed to be
             // the newest report.
-            return result.AsEnumerable<DetailPrix>().LastOrDefault<DetailPrix>();
+            return result.AsEnumerable().LastOrDefault();
         }
 
         public double RechercherPrixMoyenPourElement(string in_elementId)
@@ -401,9 +401,9 @@ namespace EvvoMex.Solnevel.Business.Table
 
             // The empty check avoids Average throwing on an empty sequence; 0 then means "no
             // price".
-            if (result.AsEnumerable<DetailPrix>().Count<DetailPrix>() > 0)
+            if (result.AsEnumerable().Count() > 0)
             {
-                return result.AsEnumerable<DetailPrix>().Average<DetailPrix>((prix => prix.prix));
+                return result.AsEnumerable().Average(prix => prix.prix);
             }
             else
                 return 0;
@@ -472,8 +472,7 @@ namespace EvvoMex.Solnevel.Business.Table
             // Wraps the query so continuation tokens are followed and all pages are fetched with
             // retries.
             var query = new TableStorageDataServiceQuery<Element>(resultset as DataServiceQuery<Element>);
-            IEnumerable<Element> result = query.ExecuteAllWithRetries();
-            return result;
+            return query.ExecuteAllWithRetries();
         }
 
 

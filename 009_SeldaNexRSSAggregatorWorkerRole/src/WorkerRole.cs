@@ -18,7 +18,7 @@ namespace SeldaNex.RSSAggregator_WorkerRole
         private static StorageAccountInfo accountTableInfo;
         private static BlobStorage blobStorage;
         private static QueueDeleteBlob queueDeleteBlob;
-        private static Thread t1,DeleteBlobThread;
+        private static Thread mainThread,DeleteBlobThread;
         private static bool isInitialized;
         private static int numberOfPosts;
         private static int timeToSleep;
@@ -40,7 +40,7 @@ namespace SeldaNex.RSSAggregator_WorkerRole
             
             TableStorage.CreateTablesFromModel(typeof(RSSAggregatorContext), accountTableInfo);
 
-            t1 = new Thread(MainThread);
+            mainThread = new Thread(MainThread);
 
             // isInitialized is set only after base initialization succeeds; Start spins on it
             // before launching the main thread.
@@ -72,7 +72,7 @@ namespace SeldaNex.RSSAggregator_WorkerRole
             while (!isInitialized)
             {
             }
-            t1.Start();
+            mainThread.Start();
         }
 
         
@@ -106,7 +106,7 @@ namespace SeldaNex.RSSAggregator_WorkerRole
                 DeleteBlobThread.Start();    
                 
                 RoleManager.WriteToLog("Information", "Checking for feeds to update");
-                IEnumerable<Feed> feed;
+                IEnumerable<Feed> feeds;
                 var context = new RSSAggregatorContext(accountTableInfo);
                 // OverwriteChanges makes repeated queries on this context return stored values
                 // rather than entities already cached from an earlier pass.
@@ -115,12 +115,12 @@ namespace SeldaNex.RSSAggregator_WorkerRole
                 {
                     // The loop keeps asking for feeds until this returns null. Only a null result
                     // ends the pass; an empty sequence does not.
-                    feed = context.GetFeedToUpdate(1, 1);
-                    if (feed != null)
+                    feeds = context.GetFeedToUpdate(1, 1);
+                    if (feeds != null)
                     {
-                        RoleManager.WriteToLog("Information", "Updating  : " + feed.Count() + " feeds");
+                        RoleManager.WriteToLog("Information", "Updating  : " + feeds.Count() + " feeds");
                         RoleManager.WriteToLog("Information", "Iteration : " + i++);
-                        foreach (var rss in feed)
+                        foreach (var rss in feeds)
                         {
                             context.UpdatedFeed(rss);
                             RoleManager.WriteToLog("Information", "Updating " + rss.Title + " feed");
@@ -129,7 +129,7 @@ namespace SeldaNex.RSSAggregator_WorkerRole
 
                         }
                     }
-                } while (feed != null);
+                } while (feeds != null);
                 context = null;
                 // The setting is in minutes. For example, 5 gives 5 * 60 * 1000 = 300000 ms.
                 Thread.Sleep(timeToSleep*60 * 1000);
@@ -192,12 +192,12 @@ namespace SeldaNex.RSSAggregator_WorkerRole
         /// </summary>
         public static void SleepRandom()
         {
-            Random s = new Random();
-            // Next(100) returns 0 to 99, and each unit is 100 ms, so the pause is 0 to 9.9 s. The
+            Random random = new Random();
+            // Next(100) returns 0 to 99 tenths of a second, so the pause is 0 to 9.9 s. The
             // log rounds down: 57 sleeps 5.7 s but is logged as 5.
-            int seconds = s.Next(100);
-            RoleManager.WriteToLog("Information", "Role will sleep for " + seconds / 10 + " seconds");
-            Thread.Sleep(seconds*100);
+            int tenthsOfSecond = random.Next(100);
+            RoleManager.WriteToLog("Information", "Role will sleep for " + tenthsOfSecond / 10 + " seconds");
+            Thread.Sleep(tenthsOfSecond*100);
         }
 
     }

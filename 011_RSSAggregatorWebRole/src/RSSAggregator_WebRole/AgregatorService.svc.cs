@@ -44,7 +44,7 @@ namespace RSSAggregator_WebRole
         /// </summary>
         private SyndicationFeed getSyndicationFeedFromBlob(string category, string feedName)
         {
-            string tempFilePath = GetTempRssFile(category);
+            GetTempRssFile(category);
             // Prepare to receive the BLOB contents in a stream
             System.IO.MemoryStream contentsRss = new System.IO.MemoryStream();
             BlobContents outputContents = new BlobContents(contentsRss);
@@ -52,8 +52,7 @@ namespace RSSAggregator_WebRole
             contentsRss.Flush();
             contentsRss.Close();
 
-            XmlReader reader ;
-            reader = XmlReader.Create(props.Uri.ToString());
+            XmlReader reader = XmlReader.Create(props.Uri.ToString());
             SyndicationFeed synFeed = SyndicationFeed.Load(reader);
             reader.Close();
             
@@ -71,7 +70,7 @@ namespace RSSAggregator_WebRole
             ILocalResource localResource = RoleManager.
                 GetLocalResource("rssrepository");
 
-            string filename = String.Format("rss{0}.xml",(DateTime.Now).ToShortTimeString().Replace('/', '-').Replace(':', '-'));
+            string filename = String.Format("rss{0}.xml",DateTime.Now.ToShortTimeString().Replace('/', '-').Replace(':', '-'));
             return System.IO.Path.Combine(localResource.RootPath, filename);
         }
     }

@@ -60,7 +60,7 @@ namespace RSSAggregator_WebRole
             System.Collections.Specialized.NameValueCollection metaData = new System.Collections.Specialized.NameValueCollection();
             metaData["Id"] = rss.Title;
             metaData["Filename"] = String.Format("{0}-{1}.xml", rss.Title, DateTime.Now.ToShortDateString().Replace('/', '-'));
-            metaData["Date"] = DateTime.Now.ToString(); ;
+            metaData["Date"] = DateTime.Now.ToString();
 
             //create Blob Properties for the Blob
             Microsoft.Samples.ServiceHosting.StorageClient.BlobProperties properties =

@@ -28,7 +28,7 @@ namespace SeldaNex.RssAggregatorBusiness
         private DateTime lastUpdateDate;
         #endregion
 
-        #region Properies
+        #region Properties
         public DateTime CreationDate {
             get
             {
@@ -127,7 +127,7 @@ namespace SeldaNex.RssAggregatorBusiness
         }
         #endregion
 
-        #region Contructors
+        #region Constructors
 
         /// <summary>
         /// Init runs twice on this path: once in the chained constructor, then again here. The
@@ -138,11 +138,11 @@ namespace SeldaNex.RssAggregatorBusiness
             Init();
         }
         
-        public Feed(String t, String c)
+        public Feed(String title, String category)
         
         {
-            Title = t;
-            Category = c;
+            Title = title;
+            Category = category;
             Init();
 
         }
@@ -159,18 +159,17 @@ namespace SeldaNex.RssAggregatorBusiness
             // Later creation gives smaller tick differences, so newer feeds sort first while the
             // digit count stays the same. The Guid keeps keys distinct within one tick.
             RowKey = string.Format("{0:10}_{1}", DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid());
-            // Starts two hours before creation. ToUniversalTime on a UTC value returns it
-            // unchanged.
-            lastUpdateDate = DateTime.UtcNow.AddHours(-2).ToUniversalTime();
+            // Starts two hours before creation.
+            lastUpdateDate = DateTime.UtcNow.AddHours(-2);
             rssUrls = new List<RssLink>();
-            creationDate = DateTime.UtcNow.ToUniversalTime();
+            creationDate = DateTime.UtcNow;
             Score = 0;
             Subscribers = 0;
             Description = "no description";
         }
 
         #endregion
-        #region public methodts
+        #region public methods
 
         public void AddRssLink(String url)
         {

@@ -19,7 +19,7 @@ namespace SeldaNex.RssAggregatorBusiness
     /// </summary>
     public class RssAgregatorModel : TableStorageEntity
     {
-        #region fieds
+        #region fields
         private DateTime creationDate;
         private String title;
         private String category;
@@ -129,18 +129,18 @@ namespace SeldaNex.RssAggregatorBusiness
             Init();
         }
 
-        public RssAgregatorModel(String t, String c)
+        public RssAgregatorModel(String title, String category)
 
         {
-            Title = t;
-            Category = c;
+            Title = title;
+            Category = category;
             Init();
 
         }
 
         #endregion
 
-        #region Public Methides
+        #region Public Methods
 
         public void AddRssLink(String rssLink)
         {
@@ -189,8 +189,7 @@ namespace SeldaNex.RssAggregatorBusiness
             RssHelper.SaveSyndicationFeedAsXml(agregator, outputFile);
             // The file is reopened after being written. The caller owns the stream and must
             // dispose it to release the file.
-            FileStream feedStream = new FileStream(outputFile, FileMode.Open);
-            return feedStream;
+            return new FileStream(outputFile, FileMode.Open);
         }
         #endregion
        

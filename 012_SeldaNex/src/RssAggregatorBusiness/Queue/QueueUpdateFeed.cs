@@ -56,7 +56,7 @@ namespace SeldaNex.RssAggregatorBusiness.Queue
             return message;
         }
 
-        public IEnumerable<Message> GetBlobsToDelete()
+        public IEnumerable<Message> GetUpdateFeeds()
         {
             int countMessages = queue.ApproximateCount();
             if (countMessages > 0)

@@ -73,7 +73,7 @@ namespace SeldaNex.Table.RssAggregatorBusiness
             {
                 // Matches by Title and Category, not by Owner, so it can differ from the duplicate
                 // check in FeedsContains.
-                var fe = Feeds.Where(f => f.Title.Equals(feedName) & f.Category.Equals(category)).FirstOrDefault<Feed>();
+                var fe = Feeds.Where(f => f.Title.Equals(feedName) & f.Category.Equals(category)).FirstOrDefault();
                 if ( fe != null)
                 { 
                     // RemoveRss saves its own changes, so the links are deleted before the feed
@@ -131,7 +131,7 @@ namespace SeldaNex.Table.RssAggregatorBusiness
                 where r.FeedHolder == rssLink.FeedHolder && r.Url == rssLink.Url
                 select r;
 
-            if (urls.FirstOrDefault<RssLink>() == null)
+            if (urls.FirstOrDefault() == null)
                 return false;
             else
                 return true;
@@ -144,7 +144,7 @@ namespace SeldaNex.Table.RssAggregatorBusiness
                 where f.Owner == feed.Owner && f.Title == feed.Title
                 select f;
 
-            if (feeds.FirstOrDefault<Feed>() == null)
+            if (feeds.FirstOrDefault() == null)
                 return false;
             else
                 return true;
@@ -156,8 +156,7 @@ namespace SeldaNex.Table.RssAggregatorBusiness
                 from u in Urls
                 where u.FeedHolder == feedholderRowKey
                 select u;
-            IEnumerable<RssLink> queryResults = ProcessRssLinkQuery(urls);
-            return queryResults;
+            return ProcessRssLinkQuery(urls);
 
         }
 
@@ -172,7 +171,7 @@ namespace SeldaNex.Table.RssAggregatorBusiness
                 // Feeds last updated more than this many minutes ago count as due; with 30,
                 // anything older than now minus 30 minutes in UTC.
                 DateTime dt = DateTime.UtcNow.AddMinutes(-minutes); 
-                return GetFeedtoUpdate(dt, amount);
+                return GetFeedToUpdate(dt, amount);
             }
             catch (ArgumentNullException)
             {
@@ -180,7 +179,7 @@ namespace SeldaNex.Table.RssAggregatorBusiness
             }
         }
 
-        private IEnumerable<Feed> GetFeedtoUpdate(DateTime updateTime, int amount)
+        private IEnumerable<Feed> GetFeedToUpdate(DateTime updateTime, int amount)
         {
             IQueryable<Feed> feeds =
                 from f in Feeds
@@ -188,12 +187,12 @@ namespace SeldaNex.Table.RssAggregatorBusiness
                 select f;
 
             // Take is lazy, so each Count and foreach below enumerates the stored result again.
-            IEnumerable<Feed> Feeds1 = ProcessFeedsQuery(feeds).Take(amount);
+            IEnumerable<Feed> feedsToUpdate = ProcessFeedsQuery(feeds).Take(amount);
 
-            if (Feeds1.Count<Feed>() == 0)
+            if (feedsToUpdate.Count() == 0)
                 return null;
 
-            foreach (Feed f in Feeds1)
+            foreach (Feed f in feedsToUpdate)
             {
                 // Links are loaded per feed, one table query for each feed returned.
                 IEnumerable<RssLink> links = GetRssLinks(f.RowKey);
@@ -206,7 +205,7 @@ namespace SeldaNex.Table.RssAggregatorBusiness
                     }
                 }
             }
-            return Feeds1;
+            return feedsToUpdate;
         }
 
         public void UpdatedFeed(Feed f)
@@ -225,7 +224,7 @@ namespace SeldaNex.Table.RssAggregatorBusiness
             {
                 // A precondition failure means another worker saved the feed first, so this update
                 // is dropped; other request errors are ignored as well.
-                OperationResponse response = dsre.Response.First<OperationResponse>();
+                OperationResponse response = dsre.Response.First();
                 if (response.StatusCode == (int)System.Net.HttpStatusCode.PreconditionFailed)
                 {
                     //Do not need to do antyhing...just ingnore...other has updated the feed
@@ -241,15 +240,13 @@ namespace SeldaNex.Table.RssAggregatorBusiness
             TableStorageDataServiceQuery<Feed> query = new TableStorageDataServiceQuery<Feed>(resultset as DataServiceQuery<Feed>);
             // Runs the query with retries, collecting every result rather than only the first
             // batch.
-            IEnumerable<Feed> queryResults = query.ExecuteAllWithRetries();
-            return queryResults;
+            return query.ExecuteAllWithRetries();
         }
 
         public IEnumerable<RssLink> ProcessRssLinkQuery(IQueryable<RssLink> resultset)
         {
             TableStorageDataServiceQuery<RssLink> query = new TableStorageDataServiceQuery<RssLink>(resultset as DataServiceQuery<RssLink>);
-            IEnumerable<RssLink> queryResults = query.ExecuteAllWithRetries();
-            return queryResults;
+            return query.ExecuteAllWithRetries();
         }
         
     }

@@ -1,5 +1,3 @@
-#pragma warning disable 7035
-
 using System;
 using System.Diagnostics;
 using System.Windows;

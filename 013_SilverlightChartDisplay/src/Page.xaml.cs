@@ -1,5 +1,3 @@
-#pragma warning disable 7035
-
 using System;
 using System.Net;
 using System.Windows;
@@ -99,9 +97,6 @@ namespace SilverlightChartDisplay
             dataSeries1.Width = this.ActualWidth;
 
             Int32 nb = values.Count;
-            // With no dated entries, both are DateTime.MinValue.
-            DateTime minDate = values.Keys.Select(date => date).DefaultIfEmpty().Min();
-            DateTime maxDate = values.Keys.Select(date => date).DefaultIfEmpty().Max();
 
             for (int i = 0; i < nb; i++)
             {

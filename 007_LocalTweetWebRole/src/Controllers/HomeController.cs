@@ -64,7 +64,7 @@ src='http://pagead2.googlesyndication.com/pagead/show_ads.js'>
             string nav = "";
             if (ControllerContext.HttpContext.Request.UserLanguages != null)
             {
-                nav = ControllerContext.HttpContext.Request.UserLanguages.First().ToString().Substring(0, 2);
+                nav = ControllerContext.HttpContext.Request.UserLanguages.First().Substring(0, 2);
             }
             
             string url = "http://search.twitter.com/search.atom?rpp=";
